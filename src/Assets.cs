@@ -1,5 +1,3 @@
-using BepInEx.Configuration;
-using On.RoR2.UI;
 using R2API;
 using System.Reflection;
 using UnityEngine;

@@ -6,8 +6,6 @@ using UnityEngine.AddressableAssets;
 using RoR2.Projectile;
 
 using RoR2.EntityLogic;
-using RoR2.Orbs;
-using EntityStates.LunarDetonator;
 
 
 

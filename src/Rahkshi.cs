@@ -750,6 +750,26 @@ namespace Rahkshi
             ContentAddition.AddEntityState<RahkshiSpecialScepter>(out _);
         }
 
+        // The lobby display is a copy of the body's model; the survivor ties it to the body.
+        private void RegisterCharacter()
+        {
+            characterDisplay = PrefabAPI.InstantiateClone(characterPrefab.GetComponent<ModelLocator>().modelBaseTransform.gameObject, "RahkshiDisplay", true);
+            characterDisplay.AddComponent<DelayedDisplaySound>();
+
+            LanguageAPI.Add("RAHKSHI_NAME", "Rahkshi");
+            LanguageAPI.Add("RAHKSHI_SUBTITLE", "Survivor");
+
+            SurvivorDef survivorDef = ScriptableObject.CreateInstance<SurvivorDef>();
+            survivorDef.cachedName = "Rahkshi";
+            survivorDef.bodyPrefab = characterPrefab;
+            survivorDef.displayPrefab = characterDisplay;
+            survivorDef.displayNameToken = "RAHKSHI_NAME";
+            survivorDef.primaryColor = characterColor;
+            ContentAddition.AddSurvivorDef(survivorDef);
+
+            SkillSetup();
+        }
+
         private void SkillSetup()
         {
             // The Commando GenericSkills are removed before the four new slots are added.

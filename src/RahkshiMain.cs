@@ -1,7 +1,6 @@
 using EntityStates;
 using R2API;
 using RoR2;
-using RoR2.Networking;
 using RoR2.Skills;
 using SkillsPlusPlus.Modifiers;
 using UnityEngine;

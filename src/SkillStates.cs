@@ -1,10 +1,8 @@
 using EntityStates;
 using System.Threading.Tasks;
 using RoR2;
-using RoR2.Orbs;
 using UnityEngine;
 using UnityEngine.Networking;
-using R2API.Networking.Interfaces;
 using RoR2.Skills;
 using SkillsPlusPlus.Modifiers;
 

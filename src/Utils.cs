@@ -110,7 +110,7 @@ namespace Rahkshi
 			}
 		}
 
-		public static Material InstantiateMaterial(Color color, Texture tex, Color emColor, float emPower, Texture emTex, float normStr, Texture normTex)
+		public static Material InstantiateMaterial(Color color, Texture tex, Color emColor, float emPower, Texture emTex, float normStr, Texture normTex = null)
 		{
 			// The material starts as a copy of the first renderer material on the Commando body,
 			// so it uses that body's shader.
