@@ -9,8 +9,8 @@ using UnityEngine;
 namespace Rahkshi
 {
     /// <summary>
-    /// Short melee beam with ClayGoo damage; on entry it copies the static bleed duration onto
-    /// RahkshiBehaviour.
+    /// Short melee ram with BleedOnHit damage, which the TakeDamage hook turns into stun and bleed;
+    /// on entry it copies the static bleed duration onto RahkshiBehaviour.
     /// </summary>
     class RahkshiSecondary : MeleeSkillState
     {
@@ -66,7 +66,7 @@ namespace Rahkshi
 
             UnityEngine.Object.Instantiate(Prefabs.M2Effect, GetModelChildLocator().FindChild("Laser"));
             this.attack = NewOverlapAttack();
-            this.attack.damageType = DamageType.ClayGoo;
+            this.attack.damageType = DamageType.BleedOnHit;
             // Force scales with attack speed; 2 gives (80, 80, 80).
             this.attack.forceVector = (new Vector3(40, 40, 40) * base.characterBody.attackSpeed);
             AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Interject, base.characterBody.gameObject);

@@ -435,6 +435,7 @@ namespace RoR2
             {
                 dotIndex = dotIndex,
                 attacker = attackerObject,
+                duration = duration,
                 timeLeft = duration,
                 damagePerTick = (attacker ? attacker.damage : 0f) * GetDotDef(dotIndex).damageCoefficient * damageMultiplier
             });
@@ -444,6 +445,7 @@ namespace RoR2
         {
             public DotController.DotIndex dotIndex;
             public GameObject attacker;
+            public float duration;
             public float timeLeft;
             public float damagePerTick;
             public float sinceTick;
@@ -461,7 +463,7 @@ namespace RoR2
                 s.timeLeft -= Time.fixedDeltaTime;
                 if (s.sinceTick >= DotController.GetDotDef(s.dotIndex).interval - 1e-4f)
                 {
-                    s.sinceTick = 0f;
+                    s.sinceTick -= DotController.GetDotDef(s.dotIndex).interval;
                     s.ticks++;
                     hc.TakeDamage(new DamageInfo { damage = s.damagePerTick, attacker = s.attacker, position = this.transform.position, damageType = DamageType.DoT, procCoefficient = 0f });
                 }

@@ -15,14 +15,19 @@ namespace Rahkshi.Tests
     static class Game
     {
         private static int places;
+        private static readonly System.Collections.Generic.List<CharacterBody> spawned = new System.Collections.Generic.List<CharacterBody>();
 
         static Game()
         {
             Play.StartGame(7, typeof(R2API.R2APIPlugin), typeof(Rahkshi));
         }
 
+        // A new place; what earlier tests spawned is gone.
         public static Vector3 Place()
         {
+            spawned.ForEach(b => UnityEngine.Object.Destroy(b ? b.gameObject : null));
+            spawned.Clear();
+            Engine.FlushDestroys();
             return new Vector3(1000f * ++places, 0f, 0f);
         }
 
@@ -31,6 +36,7 @@ namespace Rahkshi.Tests
         {
             place = Place();
             CharacterBody body = Play.Spawn("RahkshiBody", place, TeamIndex.Player, loadout, null, player);
+            spawned.Add(body);
             body.baseCrit = 0f;
             Play.Advance(0.1f);
             return body;
@@ -39,6 +45,7 @@ namespace Rahkshi.Tests
         public static CharacterBody Target(string bodyName, Vector3 at)
         {
             CharacterBody body = Play.Spawn(bodyName, at, TeamIndex.Monster);
+            spawned.Add(body);
             Play.Advance(0.02f);
             return body;
         }
