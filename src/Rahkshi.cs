@@ -741,6 +741,7 @@ namespace Rahkshi
             //regular states
             ContentAddition.AddEntityState<RahkshiPrimary>(out _);
             ContentAddition.AddEntityState<RahkshiSecondary>(out _);
+            ContentAddition.AddEntityState<RahkshiSecondaryThrow>(out _);
             ContentAddition.AddEntityState<RahkshiUtility>(out _);
             //special skill
             ContentAddition.AddEntityState<RahkshiSpecial>(out _);

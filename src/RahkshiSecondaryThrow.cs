@@ -41,6 +41,8 @@ namespace Rahkshi
             }
             component = base.GetComponent<RahkshiBehaviour>();
             childLocator = base.GetModelChildLocator();
+            // The staff's own scale, which the exit restores.
+            if (childLocator) baseScale = childLocator.FindChild("weapon").localScale;
             RoR2.Util.PlaySound("Play_item_proc_dagger_fly", this.gameObject);
 
 
@@ -111,7 +113,8 @@ namespace Rahkshi
                 target = null
             };
             ProjectileManager.instance.FireProjectile(fireProjectileInfo);
-            
+            // The staff is hidden on the model while the projectile's ghost carries it.
+            if (childLocator) childLocator.FindChild("weapon").localScale = Vector3.zero;
         }
 
         public override void FixedUpdate()

@@ -62,6 +62,7 @@ namespace RoR2
 
         public bool HasUnlockable(UnlockableDef def) { return !def || this.unlocks.Contains(def); }
         public void GrantUnlockable(UnlockableDef def) { this.unlocks.Add(def); }
+        public void RevokeUnlockable(UnlockableDef def) { this.unlocks.Remove(def); }
     }
 
     // The local user: its profile and current body, which its achievements follow.

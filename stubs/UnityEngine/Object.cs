@@ -90,6 +90,12 @@ namespace UnityEngine
             return copy;
         }
 
+        // The live components of a type in the scene.
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.Live().OfType<T>().ToArray();
+        }
+
         // Deferred to the end of the step; safe to call from any thread.
         public static void Destroy(Object obj)
         {
@@ -437,6 +443,14 @@ namespace UnityEngine
         internal static readonly ConcurrentQueue<Object> pendingDestroys = new ConcurrentQueue<Object>();
         private static readonly List<Behaviour> liveBehaviours = new List<Behaviour>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+
+        internal static Behaviour[] Live()
+        {
+            lock (liveBehaviours)
+            {
+                return liveBehaviours.Where(b => b).ToArray();
+            }
+        }
 
         internal static IEnumerable<GameObject> Hierarchy(GameObject root)
         {

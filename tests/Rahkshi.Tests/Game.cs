@@ -62,9 +62,20 @@ namespace Rahkshi.Tests
             }
         }
 
-        public static void Unlock(UnlockableDef unlockable)
+        // A Rahkshi with an alternate picked, unlocked for the pick only, so the profile stays as
+        // the unlock tests expect it.
+        public static CharacterBody RahkshiWith(SkillSlot slot, UnlockableDef unlockable, out Vector3 place)
         {
             Play.localUser.userProfile.GrantUnlockable(unlockable);
+            Loadout loadout = new Loadout("RahkshiBody");
+            Assert.Null(loadout.SelectVariant(slot, 1));
+            Play.localUser.userProfile.RevokeUnlockable(unlockable);
+            return Rahkshi(out place, loadout);
+        }
+
+        public static T[] Live<T>(string name) where T : Component
+        {
+            return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.name == name).ToArray();
         }
 
         // Runs the example in a process of its own, so it starts its own game.
