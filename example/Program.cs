@@ -52,7 +52,7 @@ static class Program
         {
             foreach (SkillSlot slot in new[] { SkillSlot.Primary, SkillSlot.Secondary, SkillSlot.Utility, SkillSlot.Special })
             {
-                Console.WriteLine("Level " + slot + " to " + level + ": " + (args.Contains("--skills") && SkillsPlusPlus.SkillModifierManager.LevelUp(rahkshi, slot, int.Parse(level)) ? "leveled" : "no modifier"));
+                Console.WriteLine("Level " + slot + " to " + level + ": " + (SkillsPlusPlus.SkillModifierManager.LevelUp(rahkshi, slot, int.Parse(level)) ? "leveled" : "no modifier"));
             }
         }
         foreach (string slotName in args.Where(a => !a.Contains('=') && !a.StartsWith("--")))

@@ -82,7 +82,7 @@ namespace Rahkshi
 
             // This shares the ghost and the damage type with the normal special. Only the hit
             // component differs, which is where the scepter version changes behaviour.
-            specialProjectileScepter = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("prefabs/projectiles/fireball"), "RahkshispecialProjectileScepter", true);
+            specialProjectileScepter = PrefabAPI.InstantiateClone(LegacyResourcesAPI.Load<GameObject>("prefabs/projectiles/fireball"), "RahkshiSpecialProjectileScepter", true);
             specialProjectileScepter.AddComponent<RakshiSpecialProjectileScepter>();
             specialProjectileScepter.AddComponent<DamageAPI.ModdedDamageTypeHolderComponent>().Add(specDMG);
             specialProjectileScepter.GetComponent<ProjectileDamage>().damage = 1f;

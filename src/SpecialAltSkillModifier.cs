@@ -7,7 +7,7 @@ namespace Rahkshi
     /// <summary>
     /// Each level sets the static fireFrequency of RahkshiSpecialAltFire.
     /// </summary>
-    [SkillLevelModifier("RahkshiSpecialAltFire", typeof(RahkshiSpecialAltFire))]
+    [SkillLevelModifier("RAHKSHI_SPEC_ALT", typeof(RahkshiSpecialAltFire))]
     class SpecialAltSkillModifier : SimpleSkillModifier<RahkshiSpecialAltFire>
     {
         public override void OnSkillLeveledUp(int level, CharacterBody characterBody, SkillDef skillDef)

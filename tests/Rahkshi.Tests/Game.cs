@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Rahkshi.Tests
 {
-    // The one started game the tests share, as the example starts it: R2API and the mod, no
-    // companions. Each test plays at its own place, far from the others.
+    // The one started game the tests share, as the example starts it with both companions: R2API,
+    // Skills++, Ancient Scepter and the mod. Each test plays at its own place, far from the others.
     static class Game
     {
         private static int places;
@@ -19,7 +19,7 @@ namespace Rahkshi.Tests
 
         static Game()
         {
-            Play.StartGame(7, typeof(R2API.R2APIPlugin), typeof(Rahkshi));
+            Play.StartGame(7, typeof(R2API.R2APIPlugin), typeof(SkillsPlusPlus.SkillsPlugin), typeof(AncientScepter.AncientScepterPlugin), typeof(Rahkshi));
         }
 
         // A new place; what earlier tests spawned is gone.
