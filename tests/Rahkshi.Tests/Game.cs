@@ -66,10 +66,14 @@ namespace Rahkshi.Tests
         // the unlock tests expect it.
         public static CharacterBody RahkshiWith(SkillSlot slot, UnlockableDef unlockable, out Vector3 place)
         {
+            bool had = Play.localUser.userProfile.HasUnlockable(unlockable);
             Play.localUser.userProfile.GrantUnlockable(unlockable);
             Loadout loadout = new Loadout("RahkshiBody");
             Assert.Null(loadout.SelectVariant(slot, 1));
-            Play.localUser.userProfile.RevokeUnlockable(unlockable);
+            if (!had)
+            {
+                Play.localUser.userProfile.RevokeUnlockable(unlockable);
+            }
             return Rahkshi(out place, loadout);
         }
 

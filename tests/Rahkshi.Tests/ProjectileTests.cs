@@ -14,7 +14,6 @@ namespace Rahkshi.Tests
         [Fact]
         public void ThrownStaffHitsOnItsWayOutAndTheSkillEndsWhenItIsBack()
         {
-            Assert.Same(Achievements.rahkshiM2AltDef, new Loadout("RahkshiBody").SelectVariant(SkillSlot.Secondary, 1));
             CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Secondary, Achievements.rahkshiM2AltDef, out Vector3 place);
             CharacterBody target = Game.Target("BeetleBody", place + front);
             Transform weapon = rahkshi.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("weapon");
