@@ -61,14 +61,14 @@ namespace Rahkshi.Tests
                 Assert.Equal(100000f - 48f - 117f, direct.healthComponent.health, 1);
                 Assert.Equal(100000f - 234f, edge.healthComponent.health, 1);
 
-                CharacterBody thrower = Game.RahkshiWith(SkillSlot.Secondary, Achievements.rahkshiM2AltDef, out place);
+                CharacterBody thrower = Game.RahkshiWith(SkillSlot.Secondary, out place);
                 target = BigTarget(place + front);
                 Assert.True(SkillModifierManager.LevelUp(thrower, SkillSlot.Secondary, 2));
                 Assert.Equal(1.1f, RahkshiSecondaryThrow.charge, 5);
                 Game.Use(thrower, SkillSlot.Secondary, target.corePosition);
                 Assert.Equal(100000f - 37.44f, target.healthComponent.health, 1);
 
-                CharacterBody beamer = Game.RahkshiWith(SkillSlot.Special, Achievements.rahkshiSpecAltDef, out place);
+                CharacterBody beamer = Game.RahkshiWith(SkillSlot.Special, out place);
                 target = BigTarget(place + front);
                 Assert.True(SkillModifierManager.LevelUp(beamer, SkillSlot.Special, 2));
                 Game.Use(beamer, SkillSlot.Special, target.corePosition);
@@ -148,7 +148,7 @@ namespace Rahkshi.Tests
         {
             try
             {
-                CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, Achievements.rahkshiSpecAltDef, out Vector3 place);
+                CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, out Vector3 place);
                 CharacterBody vermin = Game.Target("FlyingVerminBody", place + front);
                 // On the beam's line, between Rahkshi's aim origin and the vermin.
                 CharacterBody target = BigTarget(place + new Vector3(0f, 2.5f, 1.5f));

@@ -64,11 +64,12 @@ namespace Rahkshi.Tests
 
         // A Rahkshi with an alternate picked, unlocked for the pick only, so the profile stays as
         // the unlock tests expect it.
-        public static CharacterBody RahkshiWith(SkillSlot slot, UnlockableDef unlockable, out Vector3 place)
+        public static CharacterBody RahkshiWith(SkillSlot slot, out Vector3 place)
         {
+            Loadout loadout = new Loadout("RahkshiBody");
+            UnlockableDef unlockable = loadout.bodyPrefab.GetComponent<SkillLocator>().GetSkill(slot).skillFamily.variants[1].unlockableDef;
             bool had = Play.localUser.userProfile.HasUnlockable(unlockable);
             Play.localUser.userProfile.GrantUnlockable(unlockable);
-            Loadout loadout = new Loadout("RahkshiBody");
             Assert.Null(loadout.SelectVariant(slot, 1));
             if (!had)
             {

@@ -14,7 +14,7 @@ namespace Rahkshi.Tests
         [Fact]
         public void ThrownStaffHitsOnItsWayOutAndTheSkillEndsWhenItIsBack()
         {
-            CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Secondary, Achievements.rahkshiM2AltDef, out Vector3 place);
+            CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Secondary, out Vector3 place);
             CharacterBody target = Game.Target("BeetleBody", place + front);
             Transform weapon = rahkshi.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("weapon");
             EntityStateMachine machine = EntityStateMachine.FindByCustomName(rahkshi.gameObject, "Throw");
@@ -90,7 +90,7 @@ namespace Rahkshi.Tests
         [Fact]
         public void EradicateChargesThenFiresItsBeamForFiveSeconds()
         {
-            CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, Achievements.rahkshiSpecAltDef, out Vector3 place);
+            CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, out Vector3 place);
             CharacterBody target = Game.Target("BeetleBody", place + front);
             target.healthComponent.health = 100000f;
             target.baseMaxHealth = 100000f;
@@ -123,7 +123,7 @@ namespace Rahkshi.Tests
             RahkshiSpecialAltFire.fireFrequency = 2f;
             try
             {
-                CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, Achievements.rahkshiSpecAltDef, out Vector3 place);
+                CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Special, out Vector3 place);
                 CharacterBody target = Game.Target("BeetleBody", place + front);
                 target.healthComponent.health = 100000f;
                 target.baseMaxHealth = 100000f;
