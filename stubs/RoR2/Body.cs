@@ -32,7 +32,6 @@ namespace RoR2
     {
         private uint mask;
         public void AddProc(ProcType proc) { this.mask |= 1u << (int)proc; }
-        public bool HasProc(ProcType proc) { return (this.mask & 1u << (int)proc) != 0; }
     }
 
     public class DamageInfo
@@ -53,8 +52,6 @@ namespace RoR2
     {
         public DamageInfo damageInfo;
         public CharacterBody victimBody;
-        public CharacterBody attackerBody;
-        public float damageDealt;
     }
 
     public static class GlobalEventManager
@@ -156,7 +153,6 @@ namespace RoR2
         public ModelLocator modelLocator { get { return this.GetComponent<ModelLocator>(); } }
         public CharacterMotor characterMotor { get { return this.GetComponent<CharacterMotor>(); } }
         public Vector3 corePosition { get { return this.transform.position; } }
-        public Vector3 footPosition { get { return this.transform.position; } }
         public bool isBoss { get { return this.master && this.master.isBoss; } }
         public int eliteBuffCount { get { return this.timedBuffs.Select(b => b.buff).Distinct().Count(b => BuffCatalog.GetBuffDef(b) && BuffCatalog.GetBuffDef(b).eliteDef); } }
         public bool isElite { get { return this.eliteBuffCount > 0; } }
@@ -362,25 +358,19 @@ namespace RoR2
             {
                 self.health = 1f;
             }
-            self.lastDamage = amount;
             if (self.health <= 0f)
             {
                 self.health = 0f;
-                self.Die(damageInfo, amount);
+                self.Die(damageInfo);
             }
         }
 
-        // The amount the last hit took, after crit and armor.
-        public float lastDamage;
-
-        private void Die(DamageInfo damageInfo, float amount)
+        private void Die(DamageInfo damageInfo)
         {
             GlobalEventManager.CharacterDied(new DamageReport
             {
                 damageInfo = damageInfo,
-                victimBody = this.body,
-                attackerBody = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null,
-                damageDealt = amount
+                victimBody = this.body
             });
             CharacterDeathBehavior death = this.GetComponent<CharacterDeathBehavior>();
             if (death && death.deathStateMachine)

@@ -127,7 +127,6 @@ namespace RoR2
 
     public static class SkillCatalog
     {
-        public static IEnumerable<SkillDef> allSkillDefs { get { return ContentManager.All(p => p.skillDefs); } }
         public static IEnumerable<SkillFamily> allSkillFamilies { get { return ContentManager.All(p => p.skillFamilies); } }
     }
 
@@ -185,7 +184,6 @@ namespace RoR2
         public GameObject displayPrefab;
         public string displayNameToken;
         public Color primaryColor;
-        public float desiredSortPosition;
         public string cachedName;
     }
 

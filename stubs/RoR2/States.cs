@@ -301,7 +301,6 @@ namespace RoR2
         public SkillFamily skillFamily { get { return this._skillFamily; } }
         public SkillDef skillDef { get { return this.overrideDef ?? this.chosenDef; } }
         public SkillDef baseSkill { get { return this.chosenDef; } }
-        public int maxStock { get { return this.skillDef ? this.skillDef.baseMaxStock : 0; } }
         public string skillName { get { return this.skillDef ? this.skillDef.skillName : null; } }
 
         private void Awake()
@@ -321,11 +320,6 @@ namespace RoR2
         public void SetSkillOverride(object source, SkillDef def)
         {
             this.overrideDef = def;
-        }
-
-        public void UnsetSkillOverride(object source)
-        {
-            this.overrideDef = null;
         }
 
         private EntityStateMachine machine

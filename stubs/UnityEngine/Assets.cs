@@ -12,13 +12,11 @@ namespace UnityEngine
         // One fixed step, as the engine's default.
         public static float fixedDeltaTime = 0.02f;
         public static float fixedTime;
-        public static float time { get { return fixedTime; } }
         public static float deltaTime { get { return fixedDeltaTime; } }
     }
 
     public static class Debug
     {
-        public static void Log(object message) { Console.WriteLine(message); }
         public static void LogWarning(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.Error.WriteLine(message); }
         public static void LogException(Exception e) { Console.Error.WriteLine(e); }
@@ -46,7 +44,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color c) { this.pixels[y * this.width + x] = c; }
-        public Color GetPixel(int x, int y) { return this.pixels[y * this.width + x]; }
         public void Apply() { }
     }
 
@@ -107,9 +104,7 @@ namespace UnityEngine
         public float GetFloat(string property) { return this.floats.TryGetValue(property, out float f) ? f : 0f; }
         public void SetTexture(string property, Texture value) { this.textures[property] = value; }
         public Texture GetTexture(string property) { return this.textures.TryGetValue(property, out Texture t) ? t : null; }
-        public void EnableKeyword(string keyword) { this.keywords.Add(keyword); }
         public void DisableKeyword(string keyword) { this.keywords.Remove(keyword); }
-        public bool IsKeywordEnabled(string keyword) { return this.keywords.Contains(keyword); }
     }
 
     public static class Resources

@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         private Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position) { this.positions[index] = position; }
-        public Vector3 GetPosition(int index) { return this.positions[index]; }
     }
     public class ParticleSystemRenderer : Renderer { }
 
@@ -50,7 +49,8 @@ namespace UnityEngine
         private Dictionary<string, bool> bools = new Dictionary<string, bool>();
         private Dictionary<string, float> floats = new Dictionary<string, float>();
         private Dictionary<string, int> triggers = new Dictionary<string, int>();
-        private Dictionary<string, string> playing = new Dictionary<string, string>();
+        private Dictionary<int, string> playing = new Dictionary<int, string>();
+        private List<string> layers = new List<string>();
         public float speed = 1f;
 
         public void SetBool(string n, bool value) { this.bools[n] = value; }
@@ -59,17 +59,15 @@ namespace UnityEngine
         public float GetFloat(string n) { return this.floats.TryGetValue(n, out float f) ? f : 0f; }
         public void SetTrigger(string n) { this.triggers[n] = this.TriggerCount(n) + 1; }
         public int TriggerCount(string n) { return this.triggers.TryGetValue(n, out int c) ? c : 0; }
-        public void Play(string stateName, int layer) { this.playing[layer.ToString()] = stateName; }
+        public void Play(string stateName, int layer) { this.playing[layer] = stateName; }
         public int GetLayerIndex(string layerName) { return this.LayerIndex(layerName); }
         public void CrossFadeInFixedTime(string stateName, float duration, int layer) { this.Play(stateName, layer); }
 
         // The state last played on a layer, or null.
         public string PlayingOn(string layerName)
         {
-            return this.playing.TryGetValue(this.LayerIndex(layerName).ToString(), out string s) ? s : null;
+            return this.playing.TryGetValue(this.LayerIndex(layerName), out string s) ? s : null;
         }
-
-        private readonly List<string> layers = new List<string>();
 
         private int LayerIndex(string layerName)
         {
@@ -92,7 +90,6 @@ namespace UnityEngine
         public float angularDrag;
         public bool useGravity = true;
         public bool isKinematic;
-        public Vector3 velocity;
         public RigidbodyInterpolation interpolation;
         public CollisionDetectionMode collisionDetectionMode;
         public RigidbodyConstraints constraints;
@@ -110,12 +107,10 @@ namespace UnityEngine
 
     public class CapsuleCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
         public float height = 2f;
         public int direction = 1;
     }
 
     public class BoxCollider : Collider { }
-    public class SphereCollider : Collider { public float radius = 0.5f; }
 }

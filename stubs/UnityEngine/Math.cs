@@ -154,7 +154,6 @@ namespace UnityEngine
             set { this.dir = value.normalized; }
         }
 
-        public Vector3 GetPoint(float distance) { return this.origin + this.dir * distance; }
     }
 
     public struct LayerMask

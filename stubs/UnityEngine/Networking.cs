@@ -7,11 +7,6 @@ namespace UnityEngine.Networking
         public bool localPlayerAuthority;
     }
 
-    public class NetworkBehaviour : MonoBehaviour
-    {
-        public bool hasAuthority { get { return true; } }
-    }
-
     public static class NetworkServer
     {
         public static bool active { get { return true; } }

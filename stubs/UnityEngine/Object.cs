@@ -173,8 +173,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return this.isEnabled && this.go && this.go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -366,20 +364,11 @@ namespace UnityEngine
             }
         }
 
-        public void SetParent(Transform value, bool worldPositionStays)
-        {
-            this.SetParent(value);
-        }
-
         internal void ResetLinks()
         {
             this.parentLink = null;
             this.children = new List<Transform>();
         }
-
-        public int childCount { get { return this.children.Count; } }
-        public Transform GetChild(int index) { return this.children[index]; }
-        public Transform root { get { return this.parentLink ? this.parentLink.root : this; } }
 
         // Finds a direct child by name, or a path of names split by '/'.
         public Transform Find(string n)
