@@ -15,6 +15,7 @@ namespace Rahkshi.Tests
         public void ThrownStaffHitsOnItsWayOutAndTheSkillEndsWhenItIsBack()
         {
             CharacterBody rahkshi = Game.RahkshiWith(SkillSlot.Secondary, out Vector3 place);
+            Assert.Contains(typeof(RahkshiSecondaryThrow), EntityStateCatalog.stateTypes);
             CharacterBody target = Game.Target("BeetleBody", place + front);
             Transform weapon = rahkshi.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("weapon");
             EntityStateMachine machine = EntityStateMachine.FindByCustomName(rahkshi.gameObject, "Throw");
@@ -105,7 +106,9 @@ namespace Rahkshi.Tests
             Assert.False(animator.GetBool("SpecialOver"));
             Play.Advance(0.2f);
             Assert.IsType<RahkshiSpecialAltFire>(machine.state);
-            Assert.Contains(laser.Cast<Transform>(), t => t.gameObject.name == "RahkshiSpecialLaserEffect(Clone)");
+            Transform effect = laser.Cast<Transform>().Single(t => t.gameObject.name == "RahkshiSpecialLaserEffect(Clone)");
+            // The laser's end is kept out along the aim.
+            Assert.True(Vector3.Dot((effect.Find("End").position - effect.position).normalized, rahkshi.inputBank.aimDirection) > 0.999f);
             Assert.Equal(100000f - 36f, target.healthComponent.health, 1);
             Assert.IsType<StunState>(target.GetComponents<EntityStateMachine>()[0].state);
 
