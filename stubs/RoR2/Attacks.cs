@@ -124,7 +124,6 @@ namespace RoR2
         public float radius;
         public bool crit;
         public DamageType damageType;
-        public float procCoefficient = 1f;
 
         public void Fire()
         {

@@ -45,7 +45,6 @@ namespace RoR2
         public DamageType damageType;
         public DamageColorIndex damageColorIndex;
         public ProcChainMask procChainMask;
-        public float procCoefficient = 1f;
     }
 
     public class DamageReport
@@ -455,7 +454,7 @@ namespace RoR2
                 {
                     s.sinceTick -= DotController.GetDotDef(s.dotIndex).interval;
                     s.ticks++;
-                    hc.TakeDamage(new DamageInfo { damage = s.damagePerTick, attacker = s.attacker, position = this.transform.position, damageType = DamageType.DoT, procCoefficient = 0f });
+                    hc.TakeDamage(new DamageInfo { damage = s.damagePerTick, attacker = s.attacker, position = this.transform.position, damageType = DamageType.DoT });
                 }
                 if (s.timeLeft <= 1e-4f)
                 {
