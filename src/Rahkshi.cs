@@ -187,7 +187,7 @@ namespace Rahkshi
                         // Bodies without SetStateOnHurt get a temporary stun component. It is
                         // removed 2.1s later, so repeated hits cannot stack it.
                         Utils.SetupStunComponent(self.body.gameObject);
-                        Task.Delay(2100).ContinueWith(t => Utils.RemoveStunComponent(self.body.gameObject));
+                        self.body.gameObject.AddComponent<StunComponentRemover>();
                         //resets after 2.1 seconds so it can't stack
                         //this only happens if the target has no SetStateOnHurt.
                     }
@@ -208,7 +208,7 @@ namespace Rahkshi
                     if (self.body.HasBuff(Prefabs.utilityBuff))
                     {
                         //Forcing it a bit sooner than usual to stop damage broken delay.
-                        Task.Delay(500).ContinueWith(t => self.ForceShieldRegen());
+                        self.Invoke(nameof(HealthComponent.ForceShieldRegen), 0.5f);
                     }
                 }
             }

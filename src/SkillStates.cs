@@ -261,9 +261,8 @@ namespace Rahkshi
 				// Buff and shield regen restart only run on the server.
 				base.characterBody.AddTimedBuffAuthority(Prefabs.utilityBuff.buffIndex, 2.5f);
 
-				// Shield regen restarts half a second later on a thread-pool continuation, not on
-				// the game's frame loop.
-				Task.Delay(500).ContinueWith(t => base.healthComponent.ForceShieldRegen());
+				// Shield regen restarts half a second of game time later, on the game's own loop.
+				base.healthComponent.Invoke(nameof(HealthComponent.ForceShieldRegen), 0.5f);
 			}
 
 			base.GetModelAnimator().SetTrigger("Spines");

@@ -2,7 +2,6 @@
 // tests) uses to start the game with plugins, spawn and aim bodies, use skills, pass time, show the
 // lobby and end a run.
 using System;
-using System.Diagnostics;
 using System.Linq;
 using RoR2.ContentManagement;
 using RoR2.Skills;
@@ -107,20 +106,12 @@ namespace RoR2
             return body.skillLocator.GetSkill(slot).ExecuteIfReady();
         }
 
-        // Passes time in fixed steps, kept in pace with the clock so work the mod hands to timers
-        // lands when it would in play.
+        // Passes time in fixed steps.
         public static void Advance(float seconds)
         {
             int count = (int)Math.Round(seconds / Time.fixedDeltaTime);
-            Stopwatch clock = Stopwatch.StartNew();
             for (int i = 0; i < count; i++)
             {
-                double due = (i + 1) * Time.fixedDeltaTime * 1000.0;
-                double wait = due - clock.Elapsed.TotalMilliseconds;
-                if (wait > 0)
-                {
-                    System.Threading.Thread.Sleep((int)wait);
-                }
                 Engine.FixedStep();
                 if (localUser.cachedBody == null && !ReferenceEquals(localUser.cachedBody, null))
                 {

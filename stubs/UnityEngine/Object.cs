@@ -177,6 +177,12 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
+        // Calls the named method after the given seconds of game time, on the engine's step; a
+        // destroyed behaviour's calls are dropped.
+        public void Invoke(string methodName, float time)
+        {
+            Engine.Later(this, methodName, Time.fixedTime + time);
+        }
     }
 
     public sealed class GameObject : Object
@@ -432,6 +438,12 @@ namespace UnityEngine
         internal static readonly ConcurrentQueue<Object> pendingDestroys = new ConcurrentQueue<Object>();
         private static readonly List<Behaviour> liveBehaviours = new List<Behaviour>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
+
+        internal static void Later(MonoBehaviour target, string method, float due)
+        {
+            invokes.Add((target, method, due));
+        }
 
         internal static Behaviour[] Live()
         {
@@ -583,7 +595,8 @@ namespace UnityEngine
             }
         }
 
-        // One fixed step: Start for new behaviours, FixedUpdate on every live one, then destroys.
+        // One fixed step: Start for new behaviours, FixedUpdate on every live one, the invokes that
+        // are due, then destroys.
         public static void FixedStep()
         {
             Time.fixedTime += Time.fixedDeltaTime;
@@ -605,6 +618,14 @@ namespace UnityEngine
                 if (b.live)
                 {
                     Send(b, "FixedUpdate");
+                }
+            }
+            foreach (var call in invokes.Where(c => c.due <= Time.fixedTime + 1e-4f).ToList())
+            {
+                invokes.Remove(call);
+                if (call.target)
+                {
+                    Send(call.target, call.method);
                 }
             }
             FlushDestroys();

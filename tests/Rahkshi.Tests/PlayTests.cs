@@ -93,7 +93,9 @@ namespace Rahkshi.Tests
             Animator animator = rahkshi.modelLocator.modelTransform.GetComponent<Animator>();
             Transform muzzle = rahkshi.modelLocator.modelTransform.GetComponent<ChildLocator>().FindChild("CenterMuzzle");
 
+            rahkshi.healthComponent.TakeDamage(new DamageInfo { damage = 50f, attacker = enemy.gameObject });
             Game.Use(rahkshi, SkillSlot.Utility, enemy.corePosition);
+            Assert.Equal(0f, rahkshi.healthComponent.shield);
             Assert.True(rahkshi.HasBuff(Prefabs.utilityBuff));
             Assert.Equal(30f, rahkshi.armor);
             Assert.Equal(14f, rahkshi.regen, 3);
@@ -101,6 +103,7 @@ namespace Rahkshi.Tests
             Assert.Contains(muzzle.Cast<Transform>(), t => t.gameObject.name == "RahkshiHealEffect(Clone)");
 
             Play.Advance(0.8f);
+            Assert.True(rahkshi.healthComponent.shield > 0f);
             rahkshi.healthComponent.TakeDamage(new DamageInfo { damage = 50f, attacker = enemy.gameObject });
             Assert.Equal(0f, rahkshi.healthComponent.shield);
             Play.Advance(0.3f);
