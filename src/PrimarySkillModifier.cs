@@ -1,6 +1,7 @@
 using SkillsPlusPlus.Modifiers;
 using RoR2.Skills;
 using RoR2;
+using UnityEngine;
 
 namespace Rahkshi
 {
@@ -20,14 +21,15 @@ namespace Rahkshi
             // These are static fields, so new values apply to every later primary swing.
             RahkshiPrimary.attackDamage = MultScaling(2.5f, 0.2f, level);
             
-            // The hitbox grows only on even levels; at level 2, (5, 5, 9) becomes (5.5, 5.5, 9.9).
+            // The hitbox grows only on even levels, from (5, 5, 9): at level 2 it is (5.5, 5.5, 9.9),
+            // at level 4 (6, 6, 10.8).
             if(isEven)
             {
                 int levelCounter = level / 2;
 
                 if (levelCounter > 0)
                 {
-                    RahkshiPrimary.hitBoxScale = RahkshiPrimary.hitBoxScale * 1.1f * levelCounter;
+                    RahkshiPrimary.hitBoxScale = new Vector3(5, 5, 9) * MultScaling(1f, 0.1f, levelCounter);
                 }
             }
             

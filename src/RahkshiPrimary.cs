@@ -70,7 +70,7 @@ namespace Rahkshi
                 this.hitBoxGroup.hitBoxes[0].transform.localScale = hitBoxScale;
             }
 
-            // Attack reads swingR after this flip.
+            // Attack reads swingR after this flip, so false there means this is the right swing.
             if (swingR)
             {
                 swingR = false;
@@ -101,7 +101,7 @@ namespace Rahkshi
         }
         private void Attack()
         {
-            if (swingR)
+            if (!swingR)
             {
                 EffectManager.SimpleMuzzleFlash(Prefabs.M1RSwingEffect, base.gameObject, "slashHitboxR", false);
             }
@@ -122,6 +122,8 @@ namespace Rahkshi
             // attack is null until the first hit delay has passed, so earlier ticks do nothing.
             if (this.attack != null)
             {
+                // Only this tick's hits, so earlier targets are not knocked back again.
+                hitResults.Clear();
                 hitCallback = attack.Fire(hitResults);
                 if (hitCallback)
                 {
@@ -138,13 +140,14 @@ namespace Rahkshi
                                         if (hc.healthComponent.body.rigidbody)
                                         {
                                             // Knockback runs only on the server, and only for
-                                            // bodies with a rigidbody of mass 100 or less.
+                                            // bodies with a rigidbody of mass 100 or less; it
+                                            // pushes them away from this body.
                                             if (hc.healthComponent.body.rigidbody.mass <= 100 && NetworkServer.active)
                                             {
                                                 hc.healthComponent.TakeDamageForce(new DamageInfo
                                                 {
                                                     attacker = base.gameObject,
-                                                    force = Vector3.back * knockbackForce,
+                                                    force = (hc.healthComponent.body.corePosition - base.characterBody.corePosition).normalized * knockbackForce,
                                                     position = base.healthComponent.body.corePosition,
                                                 }, true, false);
                                             }
@@ -171,8 +174,12 @@ namespace Rahkshi
                 Attack();
             }
 
-            // Runs every tick once the attack exists, not just once.
-            Fire();
+            // Runs every tick once the attack exists, not just once, and only on the authority, so
+            // the other copies of this state add no hits.
+            if (base.isAuthority)
+            {
+                Fire();
+            }
 
 
 

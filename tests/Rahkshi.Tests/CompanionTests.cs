@@ -47,6 +47,10 @@ namespace Rahkshi.Tests
                 Game.Use(rahkshi, SkillSlot.Primary, target.corePosition);
                 Assert.Equal(100000f - 42f, target.healthComponent.health, 2);
                 Assert.Equal(new Vector3(5.5f, 5.5f, 9.9f), RahkshiPrimary.hitBoxScale);
+                // Each even level sizes it from the start, whatever came before.
+                SkillModifierManager.LevelUp(rahkshi, SkillSlot.Primary, 4);
+                SkillModifierManager.LevelUp(rahkshi, SkillSlot.Primary, 4);
+                Assert.Equal(10.8f, RahkshiPrimary.hitBoxScale.z, 4);
                 target.healthComponent.health = 100000f;
                 Game.Use(rahkshi, SkillSlot.Secondary, target.corePosition);
                 Assert.Equal(3f * 1.34f, target.GetComponent<DotController>().stacks.Single().duration, 3);

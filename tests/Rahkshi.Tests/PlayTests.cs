@@ -50,7 +50,7 @@ namespace Rahkshi.Tests
             string first = animator.PlayingOn("FullBody, Override");
             Assert.Equal(970f, light.healthComponent.health);
             Assert.Equal(970f, heavy.healthComponent.health);
-            Assert.True(light.transform.position.z < place.z + 3f - 1f);
+            Assert.True(light.transform.position.z > place.z + 3f + 1f);
             Assert.Equal(3f, heavy.transform.position.z - place.z, 3);
 
             Game.Use(rahkshi, SkillSlot.Primary, heavy.corePosition);
