@@ -104,7 +104,7 @@ namespace Rahkshi
                 {
                     DOTzone = self.gameObject.GetComponent<ProjectileDotZone>();
                 }
-                else
+                if (DOTzone)
                 {
                     DOTzone.damageCoefficient = 0;
                 }
@@ -167,6 +167,7 @@ namespace Rahkshi
                     damageInfo.damageType = DamageType.Generic;
                     var procMask = damageInfo.procChainMask;
                     procMask.AddProc(ProcType.BoostHeal);
+                    damageInfo.procChainMask = procMask;
                     DotController.DotDef dotDef = DotController.GetDotDef(DotController.DotIndex.Fracture);
                     // A duration equal to the Fracture interval makes one application last about a
                     // single tick.

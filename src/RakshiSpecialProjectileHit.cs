@@ -116,6 +116,11 @@ namespace Rahkshi
                     }
                     RoR2.EffectManager.SimpleEffect(Prefabs.specialProjectileImpact, base.gameObject.transform.position, Quaternion.identity, false);
                     AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Sunder_Fire_2, base.gameObject);
+                    // The blast is the server's; clients only show the effect and play the sound.
+                    if (!NetworkServer.active)
+                    {
+                        return;
+                    }
                     // A temporary hitbox is spawned at the impact point, and DestroyOnTimer
                     // removes it after one second.
                     GameObject hitBox = new GameObject("Sphere1Hitbox");
@@ -173,7 +178,7 @@ namespace Rahkshi
                                             damage = hurtBox.healthComponent.fullHealth * 0.05f,
                                             damageColorIndex = (RoR2.DamageColorIndex)11,
                                             inflictor = gameObject,
-                                            attacker = gameObject,
+                                            attacker = body.gameObject,
                                             force = Vector3.back * 500,
                                             position = hurtBox.healthComponent.body.corePosition
                                         });

@@ -122,8 +122,7 @@ namespace Rahkshi
 				material.SetColor("_EmColor", emColor);
 				material.SetFloat("_EmPower", emPower);
 				material.SetTexture("_EmTex", emTex);
-				// Normal strength is always 1; the normStr argument is not read.
-				material.SetFloat("_NormalStrength", 1);
+				material.SetFloat("_NormalStrength", normStr);
 				material.SetTexture("_NormalTex", normTex);
 				return material;
 			}
