@@ -181,7 +181,7 @@ namespace UnityEngine
         // destroyed behaviour's calls are dropped.
         public void Invoke(string methodName, float time)
         {
-            Engine.Later(this, methodName, Time.fixedTime + time);
+            Engine.invokes.Add((this, methodName, Time.fixedTime + time));
         }
     }
 
@@ -438,12 +438,7 @@ namespace UnityEngine
         internal static readonly ConcurrentQueue<Object> pendingDestroys = new ConcurrentQueue<Object>();
         private static readonly List<Behaviour> liveBehaviours = new List<Behaviour>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-        private static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
-
-        internal static void Later(MonoBehaviour target, string method, float due)
-        {
-            invokes.Add((target, method, due));
-        }
+        internal static readonly List<(MonoBehaviour target, string method, float due)> invokes = new List<(MonoBehaviour, string, float)>();
 
         internal static Behaviour[] Live()
         {
