@@ -43,7 +43,6 @@ namespace Rahkshi
                 Language.GetString(langName),
                 Language.GetString(langDesc)
             });
-            Type type = typeof(T);
             unlockableDef.cachedName = prefix + AchievementIdentifier + "_UNLOCKABLE_ID";
             unlockableDef.getHowToUnlockString = howToUnlockString;
             // The same text serves both before and after unlocking.
@@ -97,7 +96,7 @@ namespace Rahkshi
                 }
                 return false;
             }
-            public void ClearMonsoon(Run run, RunReport runReport)
+            public void ClearEclipse(Run run, RunReport runReport)
             {
                 if (run is null)
                     return; //Null Check
@@ -125,12 +124,12 @@ namespace Rahkshi
                 base.OnBodyRequirementMet();
                 // Subscribed only while the body requirement holds and removed when it breaks, so
                 // each met call must pair with one broken call or the handler fires twice.
-                Run.onClientGameOverGlobal += ClearMonsoon;
+                Run.onClientGameOverGlobal += ClearEclipse;
             }
             public override void OnBodyRequirementBroken()
             {
                 base.OnBodyRequirementBroken();
-                Run.onClientGameOverGlobal -= ClearMonsoon;
+                Run.onClientGameOverGlobal -= ClearEclipse;
             }
         }
         #endregion
@@ -183,15 +182,15 @@ namespace Rahkshi
                     bool count = false;
                     if(damageInfo != null)
                     {
-                        if((bool)damageInfo.attacker)
+                        if(damageInfo.attacker)
                         {
-                            CharacterBody component = damageInfo.attacker.GetComponent<CharacterBody>();
-                            if ((bool)component)
+                            CharacterBody attackerBody = damageInfo.attacker.GetComponent<CharacterBody>();
+                            if (attackerBody)
                             {
                                 // Exact float equality with the laser's per-tick damage; any other
                                 // modifier on the hit changes the value and the tick is not
                                 // counted.
-                                if (damageInfo.damage == EntityStates.TitanMonster.FireMegaLaser.damageCoefficient * component.damage / EntityStates.TitanMonster.FireMegaLaser.fireFrequency)
+                                if (damageInfo.damage == EntityStates.TitanMonster.FireMegaLaser.damageCoefficient * attackerBody.damage / EntityStates.TitanMonster.FireMegaLaser.fireFrequency)
                                 {
                                     count = true;
                                 }
@@ -206,9 +205,9 @@ namespace Rahkshi
                     // The original runs first, so damage is applied even when the check below
                     // counts the hit.
                     orig(self, damageInfo);
-                    if((bool)self)
+                    if(self)
                     {
-                        if ((bool)self.body && base.IsCurrentBody(self.body))
+                        if (self.body && base.IsCurrentBody(self.body))
                         { 
                             if (TitanLaserCheck(damageInfo))
                                 {
