@@ -12,7 +12,6 @@ using UnityEngine.AddressableAssets;
 using System.Linq;
 using System.Collections.Generic;
 using EntityStates;
-using System.Threading.Tasks;
 using KinematicCharacterController;
 
 namespace Rahkshi
@@ -97,16 +96,12 @@ namespace Rahkshi
         private void BoomerangProjectile_FixedUpdate(On.RoR2.Projectile.BoomerangProjectile.orig_FixedUpdate orig, BoomerangProjectile self)
         {
             orig(self);
-            ProjectileDotZone DOTzone = null;
             if (self.gameObject.name.Contains("Rahkshi"))
             {
-                if (!DOTzone)
+                ProjectileDotZone dotZone = self.gameObject.GetComponent<ProjectileDotZone>();
+                if (dotZone)
                 {
-                    DOTzone = self.gameObject.GetComponent<ProjectileDotZone>();
-                }
-                if (DOTzone)
-                {
-                    DOTzone.damageCoefficient = 0;
+                    dotZone.damageCoefficient = 0;
                 }
             }
         }
@@ -160,7 +155,7 @@ namespace Rahkshi
                     }
                 }
                 // Marked hits: clear the flag and inflict collapse
-                if (damageInfo.attacker.name.Contains("Rahkshi") && damageInfo.damageType == (DamageType.NonLethal))
+                if (damageInfo.attacker.name.Contains("Rahkshi") && damageInfo.damageType == DamageType.NonLethal)
                 {
                     // The marker is cleared before orig runs, so the hit can kill like a normal
                     // one.
@@ -175,10 +170,10 @@ namespace Rahkshi
                 }
                 // The exact BleedOnHit value marks the secondary's hit. Bleed is applied
                 // separately below, with the duration set by RahkshiBehaviour.
-                if (damageInfo.attacker.name.Contains("Rahkshi") && damageInfo.damageType == (DamageType.BleedOnHit))
+                if (damageInfo.attacker.name.Contains("Rahkshi") && damageInfo.damageType == DamageType.BleedOnHit)
                 {
-                    SetStateOnHurt newShe = self.body.gameObject.GetComponent<SetStateOnHurt>();
-                    if (newShe)
+                    SetStateOnHurt setStateOnHurt = self.body.gameObject.GetComponent<SetStateOnHurt>();
+                    if (setStateOnHurt)
                     {
                         // Bodies that have SetStateOnHurt go through the game's own stun for 2s.
                         SetStateOnHurt.SetStunOnObject(self.body.gameObject, 2);
@@ -244,7 +239,7 @@ namespace Rahkshi
                         var hpbuff = Utils.Clamp(behaviour.hpBuff, 0f, 0.25f);
                         // The kill bonus is clamped to 0–0.25. For example, at 500 full health
                         // with hpBuff 0.4, regen is 50 + 125 = 175.
-                        amount = (sender.healthComponent.fullHealth * 0.1f + sender.healthComponent.fullHealth * hpbuff);
+                        amount = sender.healthComponent.fullHealth * 0.1f + sender.healthComponent.fullHealth * hpbuff;
                     }
                 }
                 args.baseRegenAdd += amount;
@@ -266,7 +261,7 @@ namespace Rahkshi
 
         internal static void CreatePrefab()
         {
-            // 1) Clone base CharacterBody
+            // Clone base CharacterBody
             characterPrefab = PrefabAPI.InstantiateClone(
                 LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody"),
                 "RahkshiBody",
@@ -276,10 +271,10 @@ namespace Rahkshi
             characterPrefab.GetComponent<NetworkIdentity>().localPlayerAuthority = true;
             characterPrefab.AddComponent<RahkshiBehaviour>();
 
-            // 2) Clone & attach model
+            // Clone & attach model
             GameObject model = CreateModel(characterPrefab);
 
-            // 3) Build root GameObjects
+            // Build root GameObjects
             GameObject modelBase = new GameObject("ModelBase");
             modelBase.transform.parent = characterPrefab.transform;
             // The model root sits below the body origin. Camera pivot and aim origin are placed
@@ -306,7 +301,7 @@ namespace Rahkshi
             modelTransform.localScale = new Vector3(1f, 1f, 1f);
             modelTransform.localRotation = Quaternion.identity;
 
-            // 4) CharacterDirection tweaks
+            // CharacterDirection tweaks
             CharacterDirection cd = characterPrefab.GetComponent<CharacterDirection>();
             cd.moveVector = Vector3.zero;
             cd.targetTransform = modelBase.transform;
@@ -317,7 +312,7 @@ namespace Rahkshi
             cd.driveFromRootRotation = false;
             cd.turnSpeed = 720f;
 
-            // 5) HealthComponent tweaks
+            // HealthComponent tweaks
             HealthComponent hc = characterPrefab.GetComponent<HealthComponent>();
             hc.health = 130f;
             hc.shield = 0f;
@@ -327,7 +322,7 @@ namespace Rahkshi
             hc.dontShowHealthbar = false;
             hc.globalDeathEventChanceCoefficient = 1f;
 
-            // 6) CharacterBody stats
+            // CharacterBody stats
             CharacterBody cb = characterPrefab.GetComponent<CharacterBody>();
             cb.name = "RahkshiBody";
             cb.baseNameToken = "RAHKSHI_NAME";
@@ -371,7 +366,7 @@ namespace Rahkshi
             cb.preferredPodPrefab = null;
             cb.bodyColor = characterColor;
 
-            // 7) CharacterMotor tweaks
+            // CharacterMotor tweaks
             CharacterMotor cm = characterPrefab.GetComponent<CharacterMotor>();
             cm.walkSpeedPenaltyCoefficient = 1f;
             cm.characterDirection = cd;
@@ -381,11 +376,11 @@ namespace Rahkshi
             cm.disableAirControlUntilCollision = false;
             cm.generateParametersOnAwake = true;
 
-            // 8) InputBankTest
+            // InputBankTest
             InputBankTest ib = characterPrefab.GetComponent<InputBankTest>();
             ib.moveVector = Vector3.zero;
 
-            // 9) CameraTargetParams
+            // CameraTargetParams
             CameraTargetParams ctp = characterPrefab.GetComponent<CameraTargetParams>();
             ctp.cameraParams = LegacyResourcesAPI.Load<GameObject>("Prefabs/CharacterBodies/CommandoBody")
                               .GetComponent<CameraTargetParams>().cameraParams;
@@ -393,7 +388,7 @@ namespace Rahkshi
             ctp.recoil = Vector2.zero;
             ctp.dontRaycastToPivot = false;
 
-            // 10) ModelLocator assignments
+            // ModelLocator assignments
             ModelLocator ml = characterPrefab.GetComponent<ModelLocator>();
             ml.modelTransform = modelTransform;
             ml.modelBaseTransform = modelBase.transform;
@@ -404,7 +399,7 @@ namespace Rahkshi
             ml.normalizeToFloor = false;
             ml.preserveModel = false;
 
-            // 11) ChildLocator & CharacterModel on the “rahkshi” root GameObject
+            // ChildLocator & CharacterModel on the “rahkshi” root GameObject
             ChildLocator childLocator = model.GetComponent<ChildLocator>();
             // CharacterModel is added to the bundle model. Its one renderer info takes the first
             // SkinnedMeshRenderer found.
@@ -425,14 +420,14 @@ namespace Rahkshi
             charModel.temporaryOverlays = new List<TemporaryOverlay>();
             // mainSkinnedMeshRenderer is private, so it is set by reflection.
             charModel.SetFieldValue("mainSkinnedMeshRenderer",
-                ((Component)charModel.baseRendererInfos[0].renderer)
+                charModel.baseRendererInfos[0].renderer
                 .gameObject.GetComponent<SkinnedMeshRenderer>());
 
-            // 12) Build SkinDefInfo array on the “model.transform” (child of modelBase)
+            // Build SkinDefInfo array on the “model.transform” (child of modelBase)
             GameObject modelTransformGO = characterPrefab.GetComponentInChildren<ModelLocator>().modelTransform.gameObject;
             CharacterModel charModelChild = modelTransformGO.GetComponent<CharacterModel>();
             ModelSkinController skinCtrl = modelTransformGO.AddComponent<ModelSkinController>();
-            ChildLocator model2childLoc = modelTransformGO.GetComponent<ChildLocator>();
+            ChildLocator modelChildLocator = modelTransformGO.GetComponent<ChildLocator>();
 
             SkinnedMeshRenderer mainRenderer = charModelChild.GetFieldValue<SkinnedMeshRenderer>("mainSkinnedMeshRenderer");
 
@@ -468,8 +463,8 @@ namespace Rahkshi
             Material defaultMat = defaultRenderer[0].defaultMaterial;
             // This flag records whether the default material exists. The later skins reuse it
             // rather than checking again.
-            bool flag7 = defaultMat;
-            if (flag7)
+            bool hasDefaultMaterial = defaultMat;
+            if (hasDefaultMaterial)
             {
                 // The material is built from the default skin's texture, its tint colour and the
                 // shared emission map.
@@ -501,7 +496,7 @@ namespace Rahkshi
             defaultRenderer = new CharacterModel.RendererInfo[skinDefAPIDefaultInfoRendererInfosCopy.Length];
             skinDefAPIDefaultInfoRendererInfosCopy.CopyTo(defaultRenderer, 0);
             defaultMat = defaultRenderer[0].defaultMaterial;
-            if (flag7)
+            if (hasDefaultMaterial)
             {
                 // Same build as the default skin, using the mastery texture and its own tint.
                 defaultMat = Utils.InstantiateMaterial(Color.white, Assets.MainAssetBundle.LoadAsset<Material>("mastery").GetTexture("_MainTex"), new Color(0.32192f, 0.73737f, 0.61176f), 2f, Assets.MainAssetBundle.LoadAsset<Texture2D>("emission"), 1f);
@@ -533,7 +528,7 @@ namespace Rahkshi
             defaultRenderer = new CharacterModel.RendererInfo[skinDefAPIDefaultInfoRendererInfosCopy.Length];
             skinDefAPIDefaultInfoRendererInfosCopy.CopyTo(defaultRenderer, 0);
             defaultMat = defaultRenderer[0].defaultMaterial;
-            if (flag7)
+            if (hasDefaultMaterial)
             {
                 // Same build again, using the grandmastery texture and its own tint.
                 defaultMat = Utils.InstantiateMaterial(Color.white, Assets.MainAssetBundle.LoadAsset<Material>("grandmastery").GetTexture("_MainTex"), new Color(0f, 0.57255f, 0.73725f), 2f, Assets.MainAssetBundle.LoadAsset<Texture2D>("emission"), 1f);
@@ -544,16 +539,11 @@ namespace Rahkshi
 
             SkinDef skin2 = LoadoutAPI.CreateNewSkinDef(skinDefAPISkin2Info);
 
-            // 13) Assign SkinDefs to ModelSkinController
+            // Assign SkinDefs to ModelSkinController
             skinCtrl.skins = new SkinDef[] { regSkin, skin1, skin2 };
 
-            // 14) Teams & Interactor
-            TeamComponent teamComp = null;
-            if (characterPrefab.GetComponent<TeamComponent>() != null)
-                teamComp = characterPrefab.GetComponent<TeamComponent>();
-            else
-                teamComp = characterPrefab.GetComponent<TeamComponent>();
-            
+            // Teams & Interactor
+            TeamComponent teamComp = characterPrefab.GetComponent<TeamComponent>();
             teamComp.hideAllyCardDisplay = false;
             teamComp.teamIndex = TeamIndex.None;
 
@@ -564,7 +554,7 @@ namespace Rahkshi
             InteractionDriver interactionDriver = characterPrefab.GetComponent<InteractionDriver>();
             interactionDriver.highlightInteractor = true;
 
-            // 14) Sound locator
+            // Sound locator
             SfxLocator sfx = characterPrefab.GetComponent<SfxLocator>();
             sfx.deathSound = "Play_ui_player_death";
             sfx.barkSound = "Play_moonBrother_idle_VO";
@@ -574,7 +564,7 @@ namespace Rahkshi
             sfx.aliveLoopStart = "";
             sfx.aliveLoopStop = "";
 
-            // 15) Rigidbody settings
+            // Rigidbody settings
             Rigidbody rb = characterPrefab.GetComponent<Rigidbody>();
             rb.mass = 300f;
             rb.drag = 0f;
@@ -587,7 +577,7 @@ namespace Rahkshi
             rb.collisionDetectionMode = CollisionDetectionMode.Discrete;
             rb.constraints = RigidbodyConstraints.None;
 
-            // 16) CapsuleCollider + KinematicCharacterMotor
+            // CapsuleCollider + KinematicCharacterMotor
             CapsuleCollider capsule = characterPrefab.GetComponent<CapsuleCollider>();
             capsule.isTrigger = false;
             capsule.material = null;
@@ -615,7 +605,7 @@ namespace Rahkshi
             kcm.InteractiveRigidbodyHandling = true;
             kcm.SafeMovement = false;
 
-            // 17) HurtBox & its group
+            // HurtBox & its group
             HurtBoxGroup hbg = model.AddComponent<HurtBoxGroup>();
             // The model must contain a CapsuleCollider. Its object becomes the single hurtbox and
             // bullseye.
@@ -632,7 +622,7 @@ namespace Rahkshi
             // here.
             hbg.bullseyeCount = 1;
 
-            // 18) AimAnimator
+            // AimAnimator
             AimAnimator aimAnim = model.AddComponent<AimAnimator>();
             aimAnim.inputBank = ib;
             aimAnim.directionComponent = cd;
@@ -644,7 +634,7 @@ namespace Rahkshi
             aimAnim.yawGiveupRange = 10f;
             aimAnim.giveupDuration = 8f;
 
-            // 19) FootstepHandler
+            // FootstepHandler
             FootstepHandler footstep = model.AddComponent<FootstepHandler>();
             footstep.baseFootstepString = "Play_moonBrother_step";
             footstep.sprintFootstepOverrideString = "Play_moonBrother_sprint";
@@ -653,7 +643,7 @@ namespace Rahkshi
                                             .LoadAssetAsync<GameObject>("RoR2/Base/Brother/BrotherFootstepDust.prefab")
                                             .WaitForCompletion();
 
-            // 20) RagdollController (using Commando's ragdoll bones, renamed)
+            // RagdollController (using Commando's ragdoll bones, renamed)
             PhysicMaterial ragMat = LegacyResourcesAPI
                                     .Load<GameObject>("Prefabs/CharacterBodies/CommandoBody")
                                     .GetComponentInChildren<RagdollController>()
@@ -677,11 +667,11 @@ namespace Rahkshi
             }
             rag.bones = boneList.ToArray();
 
-            // 21) Add HitBoxes for primary and secondary attacks.
+            // Add HitBoxes for primary and secondary attacks.
             GameObject hitBox = new GameObject("PrimaryHitbox");
             // The model's ChildLocator must have a "slashHitbox" entry. Both hitboxes hang off it
             // with different shapes.
-            hitBox.transform.SetParent(model2childLoc.FindChild("slashHitbox"));
+            hitBox.transform.SetParent(modelChildLocator.FindChild("slashHitbox"));
             hitBox.transform.localPosition = Vector3.zero;
             hitBox.transform.localRotation = Quaternion.identity;
             hitBox.transform.localScale = new Vector3(5f, 5f, 9f);
@@ -694,17 +684,17 @@ namespace Rahkshi
             primHitGroup.groupName = "Slash";
 
             GameObject hitBoxSecondary = new GameObject("SecondaryHitbox");
-            hitBoxSecondary.transform.SetParent(model2childLoc.FindChild("slashHitbox"));
+            hitBoxSecondary.transform.SetParent(modelChildLocator.FindChild("slashHitbox"));
             hitBoxSecondary.transform.localPosition = Vector3.zero;
             hitBoxSecondary.transform.localRotation = Quaternion.identity;
             hitBoxSecondary.transform.localScale = new Vector3(3f, 5f, 16f);
-            HitBoxGroup primHitGroupSecondary = model.AddComponent<HitBoxGroup>();
-            HitBox primHitSecondary = hitBoxSecondary.AddComponent<HitBox>();
+            HitBoxGroup secondaryHitGroup = model.AddComponent<HitBoxGroup>();
+            HitBox secondaryHit = hitBoxSecondary.AddComponent<HitBox>();
             hitBoxSecondary.layer = LayerIndex.projectile.intVal;
-            primHitGroupSecondary.hitBoxes = new HitBox[] { primHitSecondary };
-            primHitGroupSecondary.groupName = "SlashSecondary";
+            secondaryHitGroup.hitBoxes = new HitBox[] { secondaryHit };
+            secondaryHitGroup.groupName = "SlashSecondary";
 
-            // 22) EntityStateMachines & CharacterDeathBehavior
+            // EntityStateMachines & CharacterDeathBehavior
             EntityStateMachine mainESM = cb.GetComponent<EntityStateMachine>();
             // GetComponent returns the first EntityStateMachine on the body, which is the one that
             // death also uses below.
@@ -729,7 +719,7 @@ namespace Rahkshi
             // network.
             networkStateMachine.stateMachines = stateMachines.ToArray();
 
-            // 23) Finally, register the fully‐assembled body
+            // Finally, register the fully‐assembled body
             ContentAddition.AddBody(characterPrefab);
         }
 
@@ -1132,10 +1122,10 @@ namespace Rahkshi
 
             ContentAddition.AddMaster(doppelganger);
 
-            CharacterMaster bodyComponent = doppelganger.GetComponent<CharacterMaster>();
+            CharacterMaster master = doppelganger.GetComponent<CharacterMaster>();
 
             // The AI master spawns the custom body instead of Commando's.
-            bodyComponent.bodyPrefab = characterPrefab;
+            master.bodyPrefab = characterPrefab;
         }
     }
 }
