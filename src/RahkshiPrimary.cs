@@ -110,8 +110,6 @@ namespace Rahkshi
                 EffectManager.SimpleMuzzleFlash(Prefabs.M1LSwingEffect, base.gameObject, "slashHitboxL", false);
             }
 
-            Ray aimRay = base.GetAimRay();
-
             Util.PlaySound("Play_item_proc_dagger_fly", base.gameObject);
 
             // Builds the overlap attack that Fire runs from here on.
@@ -128,26 +126,26 @@ namespace Rahkshi
                 if (hitCallback)
                 {
 
-                    foreach (HurtBox hc in hitResults)
+                    foreach (HurtBox hurtBox in hitResults)
                     {
                       
-                            if (hc)
+                            if (hurtBox)
                             {
-                                if (hc.healthComponent)
+                                if (hurtBox.healthComponent)
                                 {
-                                    if (hc.healthComponent.body)
+                                    if (hurtBox.healthComponent.body)
                                     {
-                                        if (hc.healthComponent.body.rigidbody)
+                                        if (hurtBox.healthComponent.body.rigidbody)
                                         {
                                             // Knockback runs only on the server, and only for
                                             // bodies with a rigidbody of mass 100 or less; it
                                             // pushes them away from this body.
-                                            if (hc.healthComponent.body.rigidbody.mass <= 100 && NetworkServer.active)
+                                            if (hurtBox.healthComponent.body.rigidbody.mass <= 100 && NetworkServer.active)
                                             {
-                                                hc.healthComponent.TakeDamageForce(new DamageInfo
+                                                hurtBox.healthComponent.TakeDamageForce(new DamageInfo
                                                 {
                                                     attacker = base.gameObject,
-                                                    force = (hc.healthComponent.body.corePosition - base.characterBody.corePosition).normalized * knockbackForce,
+                                                    force = (hurtBox.healthComponent.body.corePosition - base.characterBody.corePosition).normalized * knockbackForce,
                                                     position = base.healthComponent.body.corePosition,
                                                 }, true, false);
                                             }

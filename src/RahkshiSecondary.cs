@@ -68,7 +68,7 @@ namespace Rahkshi
             this.attack = NewOverlapAttack();
             this.attack.damageType = DamageType.BleedOnHit;
             // Force scales with attack speed; 2 gives (80, 80, 80).
-            this.attack.forceVector = (new Vector3(40, 40, 40) * base.characterBody.attackSpeed);
+            this.attack.forceVector = new Vector3(40, 40, 40) * base.characterBody.attackSpeed;
             AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Interject, base.characterBody.gameObject);
         }
 

@@ -24,7 +24,7 @@ namespace Rahkshi
 
         Animator animator;
 
-        RahkshiBehaviour component;
+        RahkshiBehaviour rahkshi;
 
         public float maxNoHitTimer = 4f;
 
@@ -39,7 +39,7 @@ namespace Rahkshi
             {
                 animator.SetBool("ThrowOver", false);
             }
-            component = base.GetComponent<RahkshiBehaviour>();
+            rahkshi = base.GetComponent<RahkshiBehaviour>();
             childLocator = base.GetModelChildLocator();
             // The staff's own scale, which the exit restores.
             if (childLocator) baseScale = childLocator.FindChild("weapon").localScale;
@@ -80,7 +80,7 @@ namespace Rahkshi
 
             Ray aimRay = base.GetAimRay();
             // The projectile spawns one unit above the aim origin.
-            Vector3 up = new Vector3(aimRay.origin.x, aimRay.origin.y + 1, aimRay.origin.z);
+            Vector3 firePosition = new Vector3(aimRay.origin.x, aimRay.origin.y + 1, aimRay.origin.z);
             if (muzzleflashEffectPrefab)
             {
                 EffectManager.SimpleMuzzleFlash(muzzleflashEffectPrefab, base.gameObject, muzzleString, false);
@@ -101,10 +101,10 @@ namespace Rahkshi
                 crit = base.RollCrit(),
                 damage = base.characterBody.damage * damage,
                 damageColorIndex = DamageColorIndex.Default,
-                damageTypeOverride = new DamageType?(DamageType.Stun1s),
+                damageTypeOverride = DamageType.Stun1s,
                 force = 500f,
                 owner = base.gameObject,
-                position = up,
+                position = firePosition,
                 procChainMask = default(ProcChainMask),
                 projectilePrefab = Prefabs.AltM2Projectile,
                 rotation = rot,
@@ -131,12 +131,12 @@ namespace Rahkshi
 
             }
 
-            if (component)
+            if (rahkshi)
             {
-                if (component.returned && base.isAuthority)
+                if (rahkshi.returned && base.isAuthority)
                 {
                     // The flag is cleared before leaving, so the next throw does not exit at once.
-                    component.returned = false;
+                    rahkshi.returned = false;
                     this.outer.SetNextStateToMain();
 
                     return;

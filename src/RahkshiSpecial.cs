@@ -60,7 +60,7 @@ namespace Rahkshi
                 crit = base.RollCrit(),
                 damage = base.characterBody.damage * 4f,
                 damageColorIndex = DamageColorIndex.Default,
-                damageTypeOverride = new DamageType?(DamageType.BeetleJuice),
+                damageTypeOverride = DamageType.BeetleJuice,
                 force = 75f,
                 owner = base.gameObject,
                 position = aimRay.origin,

@@ -1,5 +1,4 @@
 using EntityStates;
-using System.Threading.Tasks;
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -93,7 +92,7 @@ namespace Rahkshi
                 private float fireTimer;
                 public GameObject hitEffectPrefab = Resources.Load<GameObject>("prefabs/effects/impacteffects/backstabspark");
 
-		private uint ID;
+		private uint fireLoopId;
 
 		private Vector3 direction;
 
@@ -110,7 +109,7 @@ namespace Rahkshi
 		public override void OnEnter()
 		{
 			base.OnEnter();
-			ID = AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Eradicate_Fire_Loop, base.characterBody.gameObject);
+			fireLoopId = AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Eradicate_Fire_Loop, base.characterBody.gameObject);
 			// Aim is taken once on entry and used every tick to face the body, so turning the
 			// camera does not turn the character mid-beam.
 			this.direction = base.GetAimRay().direction;
@@ -118,16 +117,16 @@ namespace Rahkshi
 			Transform modelTransform = base.GetModelTransform();
 			if (modelTransform)
 			{
-				ChildLocator component = modelTransform.GetComponent<ChildLocator>();
-				if (component)
+				ChildLocator childLocator = modelTransform.GetComponent<ChildLocator>();
+				if (childLocator)
 				{
-					Transform transform = component.FindChild("Laser");
-					if (transform)
+					Transform laserChild = childLocator.FindChild("Laser");
+					if (laserChild)
 					{
 						// The laser visual is parented to the "Laser" child so it follows the
 						// model; with no model, locator or child, the beam fires with no visual.
-						laserEffect = UnityEngine.Object.Instantiate<GameObject>(Prefabs.specialAltLaserEffect, transform.position, transform.rotation);
-						laserEffect.transform.parent = transform;
+						laserEffect = UnityEngine.Object.Instantiate<GameObject>(Prefabs.specialAltLaserEffect, laserChild.position, laserChild.rotation);
+						laserEffect.transform.parent = laserChild;
 						laserLineComponent = laserEffect.GetComponent<LineRenderer>();
 						laserPoint = laserEffect.transform.Find("End");
 					}
@@ -152,7 +151,7 @@ namespace Rahkshi
 					aimVector = aimRay.direction,
 					minSpread = 0f,
 					maxSpread = 0f,
-					bulletCount = (uint)1,
+					bulletCount = 1,
 					damage = this.damageStat * 3f,
 					force = 40f,
 					tracerEffectPrefab = null,
@@ -183,11 +182,11 @@ namespace Rahkshi
 				base.characterDirection.moveVector = this.direction;
 			}
 			this.fireTimer += Time.fixedDeltaTime;
-			float num = fireFrequency * this.characterBody.attackSpeed;
+			float fireRate = fireFrequency * this.characterBody.attackSpeed;
 			// Shot interval is 0.15 / (fireFrequency * attackSpeed): at 1.0 attack speed a bullet
 			// every 0.15 seconds, at 1.5 every 0.1 seconds.
-			float num2 = 0.15f / num;
-			if (this.fireTimer > num2)
+			float fireInterval = 0.15f / fireRate;
+			if (this.fireTimer > fireInterval)
 			{
 				this.Attack();
 				// Setting the timer to zero drops any overshoot past the interval.
@@ -216,7 +215,7 @@ namespace Rahkshi
 				EntityState.Destroy(laserEffect);
 			}
 			// Stops the looping fire sound started on entry, whichever way the state ends.
-			AkSoundEngine.StopPlayingID(ID);
+			AkSoundEngine.StopPlayingID(fireLoopId);
 		}
 
                 
