@@ -59,7 +59,7 @@ namespace Rahkshi
                         // Items and equipment share one key type, UnityEngine.Object. Both casts
                         // are tried, and a key asset that is neither type stores nothing.
                         ItemDef itemDef = rules[i].keyAsset as ItemDef;
-                        EquipmentDef itemDefq = rules[i].keyAsset as EquipmentDef;
+                        EquipmentDef equipmentDef = rules[i].keyAsset as EquipmentDef;
                         if (itemDef != null)
                         {
                             // The first body to supply a key wins. Since PopulateDisplays reads
@@ -72,11 +72,11 @@ namespace Rahkshi
                                 itemDisplayPrefabs.Add(itemDef, followerPrefab);
                             }
                         }
-                        if (itemDefq != null)
+                        if (equipmentDef != null)
                         {
-                            if (!itemDisplayPrefabs.ContainsKey(itemDefq))
+                            if (!itemDisplayPrefabs.ContainsKey(equipmentDef))
                             {
-                                itemDisplayPrefabs.Add(itemDefq, followerPrefab);
+                                itemDisplayPrefabs.Add(equipmentDef, followerPrefab);
                             }
                         }
                     }
@@ -316,7 +316,7 @@ namespace Rahkshi
             // The ItemDef test comes first. Anything that is not an ItemDef takes the equipment
             // branch.
             ItemDef itemDef = obj as ItemDef;
-            EquipmentDef itemDefq = obj as EquipmentDef;
+            EquipmentDef equipmentDef = obj as EquipmentDef;
             if (itemDef != null)
             {
                 itemDisplayRules.Add(new ItemDisplayRuleSet.KeyAssetRuleGroup
@@ -336,13 +336,13 @@ namespace Rahkshi
             {
                 itemDisplayRules.Add(new ItemDisplayRuleSet.KeyAssetRuleGroup
                 {
-                    keyAsset = itemDefq,
+                    keyAsset = equipmentDef,
                     displayRuleGroup = new DisplayRuleGroup
                     {
                         rules = new ItemDisplayRule[]
                         {
-                        newDisplayRule(childName, LoadDisplay(itemDefq), localPos, localAngles, localScale, flags),
-                        newDisplayRule(childName2, LoadDisplay(itemDefq), localPos2, localAngles2, localScale2, flags)
+                        newDisplayRule(childName, LoadDisplay(equipmentDef), localPos, localAngles, localScale, flags),
+                        newDisplayRule(childName2, LoadDisplay(equipmentDef), localPos2, localAngles2, localScale2, flags)
                         }
                     }
                 });
@@ -358,7 +358,7 @@ namespace Rahkshi
         private static void NewIDRS(UnityEngine.Object obj, string childName, Vector3 localPos, Vector3 localAngles, Vector3 localScale, RoR2.LimbFlags flags = LimbFlags.None)
         {
             ItemDef itemDef = obj as ItemDef;
-            EquipmentDef itemDefq = obj as EquipmentDef;
+            EquipmentDef equipmentDef = obj as EquipmentDef;
             if (itemDef != null)
             {
                 itemDisplayRules.Add(new ItemDisplayRuleSet.KeyAssetRuleGroup
@@ -376,12 +376,12 @@ namespace Rahkshi
             {
                 itemDisplayRules.Add(new ItemDisplayRuleSet.KeyAssetRuleGroup
                 {
-                    keyAsset = itemDefq,
+                    keyAsset = equipmentDef,
                     displayRuleGroup = new DisplayRuleGroup
                     {
                         rules = new ItemDisplayRule[]
                         {
-                        newDisplayRule(childName, LoadDisplay(itemDefq), localPos, localAngles, localScale, flags)
+                        newDisplayRule(childName, LoadDisplay(equipmentDef), localPos, localAngles, localScale, flags)
                         }
                     }
                 });
@@ -389,14 +389,14 @@ namespace Rahkshi
         }
 
         /// <summary>
-        /// The equipDef parameter is the follower prefab itself, not a definition. Every rule is
-        /// built as ParentedPrefab, so the prefab is spawned under the named child of the model.
+        /// Every rule is built as ParentedPrefab, so the follower prefab is spawned under the named
+        /// child of the model.
         /// </summary>
-        internal static ItemDisplayRule newDisplayRule(string childName, GameObject equipDef, Vector3 localPos, Vector3 localAngles, Vector3 localScale, RoR2.LimbFlags flags)
+        internal static ItemDisplayRule newDisplayRule(string childName, GameObject followerPrefab, Vector3 localPos, Vector3 localAngles, Vector3 localScale, RoR2.LimbFlags flags)
         {
             var idr = new ItemDisplayRule();
             idr.ruleType = ItemDisplayRuleType.ParentedPrefab;
-            idr.followerPrefab = equipDef;
+            idr.followerPrefab = followerPrefab;
             idr.childName = childName;
             idr.localPos = localPos;
             idr.localAngles = localAngles;
@@ -415,7 +415,7 @@ namespace Rahkshi
             if (obj != null)
             {
                 RoR2.ItemDef itemDef = obj as RoR2.ItemDef;
-                RoR2.EquipmentDef itemDefq = obj as RoR2.EquipmentDef;
+                RoR2.EquipmentDef equipmentDef = obj as RoR2.EquipmentDef;
                 if (itemDef != null)
                 {
                     // ContainsKey is checked before indexing because the Dictionary indexer throws
@@ -428,12 +428,12 @@ namespace Rahkshi
                             return itemDisplayPrefabs[itemDef];
                     }
                 }
-                if (itemDefq != null)
+                if (equipmentDef != null)
                 {
-                    if (itemDisplayPrefabs.ContainsKey(itemDefq))
+                    if (itemDisplayPrefabs.ContainsKey(equipmentDef))
                     {
-                        if (itemDisplayPrefabs[itemDefq])
-                            return itemDisplayPrefabs[itemDefq];
+                        if (itemDisplayPrefabs[equipmentDef])
+                            return itemDisplayPrefabs[equipmentDef];
                     }
                 }
                 // Reached when neither lookup found a live prefab.

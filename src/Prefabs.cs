@@ -170,7 +170,7 @@ namespace Rahkshi
             crosses.maxParticles = 1000;
             crosses.loop = true;
             healEffect.transform.Find("Spinner").localScale = Vector3.one * 2;
-            healEffect.transform.Find("Crosses").localScale = Vector3.one * 2; ;
+            healEffect.transform.Find("Crosses").localScale = Vector3.one * 2;
             Utils.RegisterEffect(healEffect, 2.5f, true);
 
 
@@ -189,7 +189,7 @@ namespace Rahkshi
             Transform mesh = AltM2ProjectileGhost.transform.Find("Mesh");
             mesh.localScale = Vector3.one * 0.15f;
 
-            (mesh.GetComponent<MeshRenderer>()).enabled = false;
+            mesh.GetComponent<MeshRenderer>().enabled = false;
             Object.Instantiate<GameObject>(Assets.MainAssetBundle.LoadAsset<GameObject>("weapon"), mesh);
 
 

@@ -40,10 +40,9 @@ namespace Rahkshi
             {
                // Only non-regen heals on this component's own body become shield. They skip orig,
                // so health is unchanged and the return is 0.
-               if(self.body == body & nonRegen == true)
+               if(self.body == body && nonRegen)
                 {
-                    float healAmount = amount;
-                    self.RechargeShield(healAmount);
+                    self.RechargeShield(amount);
                     amount = 0;
                 }
                 else

@@ -17,7 +17,7 @@ namespace Rahkshi
         public string projectileName = null;
 
         private float hitboxScale = 50;
-        private RahkshiBehaviour component;
+        private RahkshiBehaviour rahkshi;
 
         /// <summary>
         /// Loaded synchronously in the field initializer of every instance.
@@ -49,7 +49,7 @@ namespace Rahkshi
                 blastAttack.teamIndex = RoR2.TeamComponent.GetObjectTeam(gameObject);
                 // Each pulse deals 2.5 times the owner's damage in a 12-unit radius; owner damage
                 // 12 gives 30 per blast.
-                blastAttack.baseDamage = (body.damage * 2.5f);
+                blastAttack.baseDamage = body.damage * 2.5f;
                 blastAttack.baseForce = 90f;
                 blastAttack.position = transform.position;
                 blastAttack.radius = 12f;
@@ -78,11 +78,11 @@ namespace Rahkshi
                     }
                 }
 
-                // component stays null if the owner has no RahkshiBehaviour, and later steps check
+                // rahkshi stays null if the owner has no RahkshiBehaviour, and later steps check
                 // for that.
-                if (body && !component)
+                if (body && !rahkshi)
                 {
-                    component = body.gameObject.GetComponent<RahkshiBehaviour>();
+                    rahkshi = body.gameObject.GetComponent<RahkshiBehaviour>();
                 }
 
             }
@@ -97,22 +97,22 @@ namespace Rahkshi
             {
                 // A name containing "M2" marks the thrown weapon; setting returned ends the throw
                 // state.
-                if (projectileName.Contains("M2") && component)
+                if (projectileName.Contains("M2") && rahkshi)
                 {
 
-                    component.returned = true;
+                    rahkshi.returned = true;
                 }
                 if (projectileName.Contains("Special"))
                 {
                     // Without RahkshiBehaviour, 15x damage and the base 50 radius are used.
                     float damage = body.damage * 15;
                     float radius = hitboxScale;
-                    if(component)
+                    if(rahkshi)
                     {
                         // specDmgMult 0.5 gives 22.5x body damage, and specBlastRadius 3 gives a
                         // 53-unit hitbox.
-                        damage = body.damage * (15 * (1+component.specDmgMult));
-                        radius = hitboxScale + component.specBlastRadius;
+                        damage = body.damage * (15 * (1+rahkshi.specDmgMult));
+                        radius = hitboxScale + rahkshi.specBlastRadius;
                     }
                     RoR2.EffectManager.SimpleEffect(Prefabs.specialProjectileImpact, base.gameObject.transform.position, Quaternion.identity, false);
                     AkSoundEngine.PostEvent(Sounds.Play_Rahkshi_Sunder_Fire_2, base.gameObject);
@@ -152,7 +152,7 @@ namespace Rahkshi
                     // Force grows with attack speed; 1.5 gives (300, 300, 300).
                     attack.forceVector = new Vector3(200, 200, 200) * body.attackSpeed;
                     attack.isCrit = body.RollCrit();
-                    attack.damageColorIndex = 0;
+                    attack.damageColorIndex = RoR2.DamageColorIndex.Default;
                     attack.damageType = RoR2.DamageType.BypassBlock;
                     // This very large cap lets every target inside the hitbox be hit.
                     attack.maximumOverlapTargets = 9999999;

@@ -13,12 +13,12 @@ namespace Rahkshi
             stopwatch += Time.fixedDeltaTime;
             if (stopwatch >= 2.1f)
             {
-                SetStateOnHurt component = base.gameObject.GetComponent<SetStateOnHurt>();
+                SetStateOnHurt stun = base.gameObject.GetComponent<SetStateOnHurt>();
                 // Without a SetStateOnHurt, this remover stays attached and keeps rechecking every
                 // fixed step.
-                if (component)
+                if (stun)
                 {
-                    UnityEngine.Object.Destroy(component);
+                    UnityEngine.Object.Destroy(stun);
                     UnityEngine.Object.Destroy(this);
                 }
             }

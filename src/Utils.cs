@@ -32,8 +32,8 @@ namespace Rahkshi
 			}
 			else
 			{
-				DestroyOnTimer component = effect.AddComponent<DestroyOnTimer>();
-				component.duration = duration;
+				DestroyOnTimer timer = effect.AddComponent<DestroyOnTimer>();
+				timer.duration = duration;
 			}
 			if (!effect.GetComponent<NetworkIdentity>())
 			{
@@ -41,8 +41,8 @@ namespace Rahkshi
 			}
 			if (!effect.GetComponent<VFXAttributes>())
             {
-				VFXAttributes component1 = effect.AddComponent<VFXAttributes>();
-				component1.vfxPriority = VFXAttributes.VFXPriority.Always;
+				VFXAttributes vfxAttributes = effect.AddComponent<VFXAttributes>();
+				vfxAttributes.vfxPriority = VFXAttributes.VFXPriority.Always;
 			}
 			effectComponent.applyScale = false;
 			// Left invalid here; R2API.ContentAddition.AddEffect registers the effect for the game
@@ -58,17 +58,17 @@ namespace Rahkshi
 				{
 					UnityEngine.Object.DestroyImmediate(effect.GetComponent<OmniEffect>());
 				}
-				ParticleSystemRenderer[] array = effect.GetComponentsInChildren<ParticleSystemRenderer>(true);
-				for (int i = 0; i < array.Length; i++)
+				ParticleSystemRenderer[] renderers = effect.GetComponentsInChildren<ParticleSystemRenderer>(true);
+				for (int i = 0; i < renderers.Length; i++)
 				{
-					if (array[i] != null)
+					if (renderers[i] != null)
 					{
-						if (array[i].material)
+						if (renderers[i].material)
 						{
 							// Setting through the material property gives each renderer its own
 							// copy of the material before it is tinted.
-							array[i].material.SetColor("_TintColor", new Color(ColorR, ColorG, ColorB, ColorA));
-							if (disableVertex) array[i].material.DisableKeyword("VERTEXCOLOR");
+							renderers[i].material.SetColor("_TintColor", new Color(ColorR, ColorG, ColorB, ColorA));
+							if (disableVertex) renderers[i].material.DisableKeyword("VERTEXCOLOR");
 						}
 					}
 				}
@@ -102,11 +102,11 @@ namespace Rahkshi
 
 		public static void RemoveStunComponent(GameObject targetObj)
 		{
-			SetStateOnHurt debuff = targetObj.GetComponent<SetStateOnHurt>();
+			SetStateOnHurt stun = targetObj.GetComponent<SetStateOnHurt>();
 
-			if (debuff)
+			if (stun)
 			{
-				UnityEngine.Object.Destroy(debuff);
+				UnityEngine.Object.Destroy(stun);
 			}
 		}
 
